@@ -1,0 +1,20 @@
+using System.Data.SqlClient;
+
+namespace CyriRo 
+{
+    /// <summary>
+    /// Shared status values for caching.
+    /// </summary>
+    public enum CacheType
+    {
+        SingleTop,
+        MultiTop,
+        MultiOneBottom,
+        MultiBottom,
+        MultiMiddle,
+        MultiMiddleNotContainingThis,
+        OneName,
+        OneNameFull,
+        ValueOne
+    }
+}

@@ -1,0 +1,14 @@
+using System.Web;
+
+namespace CyriRo
+{
+    /// <summary>
+    /// Shared status values for uploads.
+    /// </summary>
+    public enum UpLoadState
+    {
+        Success,
+        Defeat,
+        NotUp
+    }
+}
