@@ -11,17 +11,154 @@ using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.UI;
 using System.Web.Caching;
-using staffclass;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Xml;
 using System.Xml.XPath;
 using CyriRo;
 using System.Data;
-using CoolCode;
+using System.Data.Common;
+using System.Configuration;
+using System.Globalization;
 
 namespace CyriRo
 {
+	/// <summary>
+	/// 数据库,字符串,请求
+	/// </summary>
+	public sealed class ZH:IDisposable
+	{
+		public static readonly CultureInfo cinfo=CultureInfo.InvariantCulture;
+		public static readonly IFormatProvider format=CultureInfo.InvariantCulture;
+		public static readonly string path=AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/','\\');
+		private const string randowchars="ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
+		private static readonly Random random=new Random();
+		private DbConnection conn;
+
+		public ZH():this("DB"){}
+		/// <param name="name">web.config连接字符串名</param>
+		public ZH(string name)
+		{
+			ConnectionStringSettings cs=ConfigurationManager.ConnectionStrings[name];
+			conn=DbProviderFactories.GetFactory(string.IsNullOrEmpty(cs.ProviderName)?"System.Data.SqlClient":cs.ProviderName).CreateConnection();
+			conn.ConnectionString=cs.ConnectionString;
+		}
+
+		public static string Randow(int n)
+		{
+			char[] c=new char[n];
+			lock(random)
+			{
+				for(int i=0;i<n;i++)
+					c[i]=randowchars[random.Next(randowchars.Length)];
+			}
+			return new string(c);
+		}
+		public static string AppointLen(string text,int length,string more)
+		{
+			return text.Length>length?text.Substring(0,length)+more:text;
+		}
+		public static string WipeHtml(string text)
+		{
+			return Regex.Replace(text,"<[^>]*>","");
+		}
+		public static string ToHtml(string text)
+		{
+			return text.Replace("\r\n","\n").Replace("\n","<br />");
+		}
+		/// <param name="name">QueryString</param>
+		/// <param name="type">int,bool,string</param>
+		public static object GetValue(string name,string type)
+		{
+			string value=HttpContext.Current.Request.QueryString[name];
+			int i;
+			bool b;
+			switch(type)
+			{
+				case "int":
+					return int.TryParse(value,NumberStyles.Integer,format,out i)?i:-1;
+				case "bool":
+					return bool.TryParse(value,out b)&&b;
+				default:
+					return value;
+			}
+		}
+		public static object GetValue(string name,bool isint)
+		{
+			return GetValue(name,isint?"int":"string");
+		}
+
+		private DbCommand Command(SqlPar par)
+		{
+			DbCommand cmd=conn.CreateCommand();
+			cmd.CommandText=par.OutSql;
+			object[] names=par.GetParName();
+			object[] values=par.GetParValue();
+			object[] types=par.GetParType();
+			if(names==null)
+				return cmd;
+			for(int i=0;i<names.Length;i++)
+			{
+				DbParameter p=cmd.CreateParameter();
+				p.ParameterName=names[i].ToString();
+				if(types!=null&&i<types.Length)
+					p.DbType=(DbType)Enum.Parse(typeof(DbType),types[i].ToString().Trim(),true);
+				p.Value=values[i]??DBNull.Value;
+				cmd.Parameters.Add(p);
+			}
+			return cmd;
+		}
+		private void Read(SqlPar par,Action<DbDataReader> row)
+		{
+			conn.Open();
+			try
+			{
+				using(DbCommand cmd=Command(par))
+				using(DbDataReader dr=cmd.ExecuteReader())
+				{
+					while(dr.Read())
+						row(dr);
+				}
+			}
+			finally
+			{
+				conn.Close();
+			}
+		}
+		public object[] GetArray(SqlPar par)
+		{
+			ArrayList rows=new ArrayList(50);
+			Read(par,delegate(DbDataReader dr){object[] o=new object[dr.FieldCount];dr.GetValues(o);rows.Add(o);});
+			return rows.ToArray();
+		}
+		public object GetScalar(SqlPar par)
+		{
+			conn.Open();
+			try
+			{
+				using(DbCommand cmd=Command(par))
+					return cmd.ExecuteScalar();
+			}
+			finally
+			{
+				conn.Close();
+			}
+		}
+		/// <summary>for xml 的结果
+		/// </summary>
+		public XPathNavigator GetXmlString(SqlPar par)
+		{
+			StringBuilder sb=new StringBuilder(1000);
+			Read(par,delegate(DbDataReader dr){sb.Append(dr.GetValue(0));});
+			if(sb.Length==0)
+				return null;
+			return new XPathDocument(new StringReader(sb.ToString())).CreateNavigator();
+		}
+		public void Dispose()
+		{
+			conn.Dispose();
+		}
+	}
 	/// <summary>
 	/// Xml,Path
 	/// </summary>
@@ -335,7 +472,7 @@ namespace CyriRo
 			XPathNodeIterator xpni=CatchXml().Select("/region/"+nodename+"/node");
 			while(xpni.MoveNext())
 			{
-				list.Items.Add(new ListItem(xpni.Current.GetAttribute("text",""),xpni.Current.InnerXml));
+				list.Items.Add(new System.Web.UI.WebControls.ListItem(xpni.Current.GetAttribute("text",""),xpni.Current.InnerXml));
 			}
 		}
 		public static void SetXmlForList(HtmlSelect list,string nodename)
@@ -345,7 +482,7 @@ namespace CyriRo
 			XPathNodeIterator xpni=CatchXml().Select("/region/"+nodename+"/node");
 			while(xpni.MoveNext())
 			{
-				list.Items.Add(new ListItem(xpni.Current.GetAttribute("text",""),xpni.Current.InnerXml));
+				list.Items.Add(new System.Web.UI.WebControls.ListItem(xpni.Current.GetAttribute("text",""),xpni.Current.InnerXml));
 			}
 		}
 		public static void SetXmlForList(List mylist,string nodename)
