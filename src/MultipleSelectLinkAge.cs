@@ -237,7 +237,7 @@ namespace CyriRo
                 "        <div class=\"cb\"></div>\r\n" +
                 "    </div>\r\n" +
                 "    <div id=\"{0}_Show\" class=\"MSShow{10}{16}\">{12}</div>\r\n" +
-                "</div>";
+                "</div>{15}";
             writer.Write(htmlstr, UniqueID,
                 DataTable,
                 string.IsNullOrEmpty(CssClass) ? "" : " class=\"" + CssClass + "\"", Str1, Str2, DataSourceToString(),box.Value,box.Text,
