@@ -11,6 +11,41 @@
         Nodes.DataBind();
         ZHXml.SetXmlForList(TypeDrop, "type");
         ZHXml.SetXmlForList(ColorSelect, "color");
+        string key = Request.QueryString["key"];
+        if (string.IsNullOrEmpty(key))
+        {
+            Articles.SetDataSource(Pager.PageSize, ZHXml.GetSqlPage("Article", "list"));
+            Pager.SetPageCount(ZHXml.GetSql("Article", "count"));
+        }
+        else
+        {
+            SqlPar search = ZHXml.GetSearchSqlPage("Article", "search", 0);
+            search.SetParValue("%" + key + "%");
+            Articles.SetDataSource("DB", Pager.PageSize, search);
+            SqlPar count = ZHXml.GetSearchSql("Article", "searchcount", 0);
+            count.SetParValue("%" + key + "%");
+            Pager.SetPageCount("DB", count);
+        }
+        Articles.DataBind();
+        SqlPar bytype = ZHXml.GetSql("Article", "bytype");
+        bytype.SetParValue(3);
+        ByType.SetDataSource(bytype);
+        ByType.DataBind();
+    }
+    protected void Search_Click(object sender, EventArgs e)
+    {
+        Response.Redirect("Default.aspx?key=" + Server.UrlEncode(Key.Text));
+    }
+    protected void Add_Click(object sender, EventArgs e)
+    {
+        SqlPar add = ZHXml.GetCirculationSql("Article", "add", 2);
+        add.SetParValue(Title1.Text.Length > 0 ? Title1.Text : null, Title2.Text.Length > 0 ? Title2.Text : null);
+        using (ZH zh = new ZH())
+            Added.Text = zh.GetScalar(add).ToString();
+    }
+    protected void Area_Click(object sender, EventArgs e)
+    {
+        Chosen.Text = string.Format("Area: {0} {1}; Cats: {2} {3}", Area.Value, Server.HtmlEncode(Area.Text), Cats.Value, Cats.ValueDetail);
     }
     protected void Send_Click(object sender, EventArgs e)
     {
@@ -76,6 +111,35 @@
     <select id="ColorSelect" runat="server"></select>
     <asp:Button ID="Send" runat="server" Text="提交" OnClick="Send_Click" />
     <ul id="posted"><asp:Literal ID="Posted" runat="server" /></ul>
+
+    <h2>Articles</h2>
+    <cr:List ID="Articles" runat="server" IsTable="true" CssClass="articles" NotText="没有文章">
+        <ListUL>
+            <cr:LI runat="server" Field="0" />
+            <cr:Lia runat="server" Field="1" Par="1" LinkA="Default.aspx?key={0}" />
+            <cr:LI runat="server" Field="2" XmlNode="type" />
+            <cr:LI runat="server" Field="3" StringFormat="yyyy-MM-dd" />
+            <cr:LI runat="server" Field="4" StringFormat="0.00" Fieldformat="￥{0}" />
+        </ListUL>
+    </cr:List>
+    <cr:SentPage ID="Pager" runat="server" CssClass="pager" />
+    <asp:TextBox ID="Key" runat="server" />
+    <asp:Button ID="Search" runat="server" Text="搜索" OnClick="Search_Click" />
+    <cr:List ID="ByType" runat="server" NotText="没有文章">
+        <ListUL>
+            <cr:LI runat="server" Field="0,1" StringFormat=",yyyy-MM-dd" Fieldformat="{0} ({1})" />
+        </ListUL>
+    </cr:List>
+    <asp:TextBox ID="Title1" runat="server" />
+    <asp:TextBox ID="Title2" runat="server" />
+    <asp:Button ID="Add" runat="server" Text="添加两篇" OnClick="Add_Click" />
+    <span id="added"><asp:Literal ID="Added" runat="server" /></span>
+
+    <h2>LinkAge</h2>
+    <cr:LinkAge ID="Area" runat="server" DataTable="region" IsFather="true" FatherText="请选择省份" Suntext="全部{0}" />
+    <cr:MultipleSelectLinkAge ID="Cats" runat="server" DataTable="region" Str1="选择地区" Str2="省份" />
+    <asp:Button ID="Choose" runat="server" Text="提交地区" OnClick="Area_Click" />
+    <span id="chosen"><asp:Literal ID="Chosen" runat="server" /></span>
 
     <h2>VerifyCode</h2>
     <cr:VerifyCode ID="Code" runat="server" Length="5" Width="90" Height="26" Background="#FFFFEE" Color="Navy" Size="14" Bold="true" Top="3" Left="4" Border="0" Alt="看不清？点击换一张" />
