@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -141,8 +142,10 @@ namespace CyriRo.Tests
             Copy(Path.Combine(example, "..", "tests", "site"), Root);
             Directory.CreateDirectory(Path.Combine(Root, "upload"));
             Directory.CreateDirectory(Path.Combine(Root, "bin"));
-            foreach (string dll in new[] { "CyriRo.dll", "CyriRo.Tests.dll" })
+            foreach (string dll in new[] { "CyriRo.dll", "SqlServerStandIn.dll", "CyriRo.Tests.dll" })
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dll), Path.Combine(Root, "bin", dll), true);
+            Process sqlite = Process.Start(new ProcessStartInfo("sqlite3", "-init App_Data/site.sql App_Data/site.db .quit") { WorkingDirectory = Root, UseShellExecute = false });
+            sqlite.WaitForExit();
             return (SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", Root);
         }
 
