@@ -64,5 +64,28 @@ namespace CyriRo.Tests
             Assert.Equal("var list = new Array (new Array(\"杭州\",\"0201\"),new Array(\"宁波\",\"0202\"));", Site.Post("MutipleSelectReturn.ashx", "02|region").Text);
             Assert.Equal("", Site.Post("MutipleSelectReturn.ashx", "02|region|x").Text);
         }
+
+        [Fact]
+        public void LinkAgeReturnServesItsScript()
+        {
+            Reply script = Site.Get("LinkAgeReturn.ashx");
+            Assert.StartsWith("text/plain", script.ContentType);
+            Assert.Contains("function LinkAgeChange()", script.Text);
+        }
+
+        [Fact]
+        public void MutipleSelectReturnServesItsClientFiles()
+        {
+            foreach (string[] file in new[] {
+                new[] { "", "application/x-javascript", "function MSChange(id)" }, new[] { "JS", "application/x-javascript", "function MultipleSelectSetValue(id)" },
+                new[] { "CSS", "text/css", ".MultipleSelect {" }, new[] { "FHTC", "text/x-component", "MSi_allClick" }, new[] { "FXML", "text/xml", "MSi_allClick" },
+                new[] { "SHTC", "text/x-component", "MSi_sunClick" }, new[] { "SXML", "text/xml", "MSi_sunClick" },
+                new[] { "MHTC", "text/x-component", "MSi_msgClick" }, new[] { "MXML", "text/xml", "MSi_msgClick" } })
+            {
+                Reply reply = Site.Get("MutipleSelectReturn.ashx", file[0]);
+                Assert.StartsWith(file[1], reply.ContentType);
+                Assert.Contains(file[2], reply.Text);
+            }
+        }
     }
 }

@@ -144,6 +144,7 @@ namespace CyriRo.Tests
             Directory.CreateDirectory(Path.Combine(Root, "bin"));
             foreach (string dll in new[] { "CyriRo.dll", "SqlServerStandIn.dll", "CyriRo.Tests.dll" })
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dll), Path.Combine(Root, "bin", dll), true);
+            File.Delete(Path.Combine(Root, "App_Data", "site.db"));
             Process sqlite = Process.Start(new ProcessStartInfo("sqlite3", "-init App_Data/site.sql App_Data/site.db .quit") { WorkingDirectory = Root, UseShellExecute = false });
             sqlite.WaitForExit();
             return (SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", Root);
