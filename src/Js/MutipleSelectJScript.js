@@ -85,10 +85,10 @@ function MSi_sunClick(box) {
 }
 
 function MSi_msgClick(box) {
-    var id = MSId(box, box.parentNode.parentNode.id.match(/_mLayer4$/) ? "_mLayer4" : "_Show");
+    var show = /_Show$/.test(box.parentNode.parentNode.id), id = MSId(box, show ? "_Show" : "_mLayer4");
     if (box.checked) return;
     MSRemove(id, box.id.substring(id.length + 3));
-    if (box.parentNode.parentNode.id == id + "_Show") MultipleSelectSetValue(id);
+    if (show) MultipleSelectSetValue(id);
 }
 
 function MSi_allClick(id) {
