@@ -437,14 +437,14 @@ namespace CyriRo
         protected override void Render(HtmlTextWriter writer)
         {
             // Other is written raw inside the opening tag, so it must be a well-formed attribute
-            // string with a leading space. NotText shows only when there is no data source or it
-            // is empty.
+            // string with a leading space. NotText shows only when there are no rows, bound or
+            // rebuilt from ViewState.
             writer.Write(string.Format(ZH.format, "<{0} id=\"{1}\"{2}{3}>{4}",
                 IsTable ? "table" : "div"
                 , UniqueID
                 , string.IsNullOrEmpty(CssClass) ? "" : " class=\"" + CssClass + "\""
                 , string.IsNullOrEmpty(Other) ? "" : Other
-                , DataSource == null || DataSource.Count <= 0 ? "<div> " + NotText + "</div>" : ""
+                , Controls.Count <= 0 ? "<div> " + NotText + "</div>" : ""
                 ));
             base.Render(writer);
             writer.Write(IsTable ? "</table>" : "</div>");

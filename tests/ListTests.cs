@@ -36,6 +36,7 @@ namespace CyriRo.Tests
             Assert.Contains("<li>2: checked True, radio False, text 公告</li>", html);
             Assert.Contains("<li>3: checked False, radio True, text 技术文章</li>", html);
             Assert.Contains("<li>select: 3 G</li>", html);
+            Assert.DoesNotContain("<div> 没有数据</div>", html);
         }
 
         [Fact]
