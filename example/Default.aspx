@@ -3,14 +3,15 @@
 <script runat="server">
     protected void Page_Load(object sender, EventArgs e)
     {
-        if (IsPostBack)
-            return;
-        ZHXml.SetXmlForList(Types, "type");
-        Keys.Text = string.Join(",", Types.DataKey());
-        Nodes.SetDataSource("color");
-        Nodes.DataBind();
-        ZHXml.SetXmlForList(TypeDrop, "type");
-        ZHXml.SetXmlForList(ColorSelect, "color");
+        if (!IsPostBack)
+        {
+            ZHXml.SetXmlForList(Types, "type");
+            Keys.Text = string.Join(",", Types.DataKey());
+            Nodes.SetDataSource("color");
+            Nodes.DataBind();
+            ZHXml.SetXmlForList(TypeDrop, "type");
+            ZHXml.SetXmlForList(ColorSelect, "color");
+        }
         string key = Request.QueryString["key"];
         if (string.IsNullOrEmpty(key))
         {
