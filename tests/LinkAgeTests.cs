@@ -36,7 +36,8 @@ namespace CyriRo.Tests
             string html = Site.Get("Default.aspx").Text;
             Assert.Contains("<select id=\"Area_Select\" name=\"Area_Select\" onchange=\"LinkAgeChange()\"><option value=\"\">请选择省份</option><option value=\"01\">广东</option><option value=\"02\">浙江</option><option value=\"03\">江苏</option></select></div>", html);
             Assert.Contains("<script language=\"JavaScript\" src=\"/LinkAgeReturn.ashx\"></script>", html);
-            Assert.Contains("<option value=\"02\">浙江</option>", html);
+            Assert.Contains("<input type=\"checkbox\" id=\"Cats_all\" onclick=\"MSi_allClick('Cats')\" value=\"01\"/><label for=\"Cats_all\">广东</label>", html);
+            Assert.Contains("<div id=\"Cats_mLayer2\" class=\"MSmLayer2\">\r\n            <span><input type=\"checkbox\" id=\"Cats_0101\" /><label for=\"Cats_0101\">广州</label></span>\r\n<span><input type=\"checkbox\" id=\"Cats_0102\" />", html);
 
             html = new Form(Site.Get("Default.aspx")).Field("Area", "010101").Field("Area_Text", "广东 -> 广州 -> 天河区")
                 .Field("Cats", "0101,0201").Field("Cats_ValueDetal", "广州,杭州").Field("Choose", "提交地区").Post("Default.aspx").Text;
