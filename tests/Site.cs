@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -165,9 +164,9 @@ namespace CyriRo.Tests
             return host.Value.Send("GET", page, query, null, null, cookie);
         }
 
-        public static Reply Post(string page, string body, string query = "")
+        public static Reply Post(string page, string body)
         {
-            return host.Value.Send("POST", page, query, "text/plain", Encoding.UTF8.GetBytes(body), null);
+            return host.Value.Send("POST", page, "", "text/plain", Encoding.UTF8.GetBytes(body), null);
         }
 
         public static Reply Post(string page, string query, string contentType, byte[] body, string cookie)

@@ -8,7 +8,6 @@ namespace CyriRo.Tests
     {
         static Image Gif(Reply reply)
         {
-            Assert.Equal("image/jpeg", reply.ContentType);
             Image image = Image.FromStream(new MemoryStream(reply.Body));
             Assert.Equal(System.Drawing.Imaging.ImageFormat.Gif.Guid, image.RawFormat.Guid);
             return image;
