@@ -171,25 +171,21 @@ namespace SqlServerStandIn
             MatchCollection tops = topRegex.Matches(sql);
             for (int m = tops.Count - 1; m >= 0; m--)
             {
-                int open = tops[m].Index + tops[m].Length, close = open, depth = 1;
-                while (depth > 0)
-                {
-                    close++;
-                    if (sql[close - 1] == '(') depth++;
-                    else if (sql[close - 1] == ')') depth--;
-                }
-                string count = sql.Substring(open, close - 1 - open);
-                int end = close;
-                for (depth = 0; end < sql.Length && depth >= 0; end++)
-                {
-                    if (sql[end] == '(') depth++;
-                    else if (sql[end] == ')') depth--;
-                }
-                if (depth < 0)
-                    end--;
-                sql = sql.Substring(0, tops[m].Index) + "select" + sql.Substring(close, end - close) + " limit " + count + sql.Substring(end);
+                int open = tops[m].Index + tops[m].Length, close = Closing(sql, open), end = Closing(sql, close + 1);
+                sql = sql.Substring(0, tops[m].Index) + "select" + sql.Substring(close + 1, end - close - 1) + " limit " + sql.Substring(open, close - open) + sql.Substring(end);
             }
             return sql;
+        }
+
+        /// <summary>The index of the first ')' from start that closes a parenthesis opened before it, or the end of sql.</summary>
+        static int Closing(string sql, int start)
+        {
+            for (int depth = 0; start < sql.Length; start++)
+            {
+                if (sql[start] == '(') depth++;
+                else if (sql[start] == ')' && depth-- == 0) break;
+            }
+            return start;
         }
     }
 }
