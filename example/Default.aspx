@@ -46,7 +46,7 @@
     }
     protected void Area_Click(object sender, EventArgs e)
     {
-        Chosen.Text = string.Format("Area: {0} {1}; Cats: {2} {3}", Area.Value, Server.HtmlEncode(Area.Text), Cats.Value, Cats.ValueDetail);
+        Chosen.Text = string.Format("Area: {0} {1}; Cats: {2} {3}", Area.Value, Server.HtmlEncode(Area.Text), Cats.Value, Server.HtmlEncode(Cats.ValueDetail));
     }
     protected void Send_Click(object sender, EventArgs e)
     {

@@ -103,12 +103,12 @@ namespace CyriRo
             {
                 writer.Write(" class=\"" + CssClass + "\"");
             }
-            writer.Write(Disabled ? " Disabled" : "");
             writer.Write(">");
             writer.Write("<input name=\"" + UniqueID + "\" type=\"checkbox\"");
+            writer.Write(Disabled ? " Disabled" : "");
             if (!string.IsNullOrEmpty(Value))
             {
-                writer.Write(" value=\"" + Value + "\"");
+                writer.Write(" value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(Value) + "\"");
             }
             if (Checked)
             {

@@ -18,11 +18,11 @@ namespace CyriRo
             if (!string.IsNullOrEmpty(CssClass))
                 writer.Write(" class=\"" + CssClass + "\"");
 
-            // The input's name and id are both UniqueID, so LoadPostData reads its own entry back
-            // by that key.
-            writer.Write("><input name=\"" + UniqueID + "\" id=\"" + UniqueID + "\" type=\"radio\" text=\"" + HttpUtility.HtmlAttributeEncode(Text) + "\"");
+            // The radios of one column share the name GroupName across the rows, so only one of
+            // them is checked; the id stays UniqueID for the label.
+            writer.Write("><input name=\"" + GroupName + "\" id=\"" + UniqueID + "\" type=\"radio\" text=\"" + HttpUtility.HtmlAttributeEncode(Text) + "\"");
 
-            string value = Value;
+            string value = PostValue;
             if (!string.IsNullOrEmpty(value))
                 writer.Write(" value=\"" + HttpUtility.HtmlAttributeEncode(value) + "\"");
 
@@ -40,15 +40,33 @@ namespace CyriRo
             if (postCollection == null)
                 return false;
 
-            // Any posted value other than the literal "false", including a missing key, sets the
-            // state to checked.
-            _checkeds = postCollection[UniqueID] == "false" ? false : true;
+            // Checked when the group's posted value is this radio's own.
+            _checkeds = postCollection[GroupName] == PostValue;
             // Returning false means RaisePostDataChangedEvent is never called, so no change event
             // fires.
             return false;
         }
 
         public void RaisePostDataChangedEvent() { }
+
+        protected override void OnPreRender(System.EventArgs e)
+        {
+            base.OnPreRender(e);
+            // The group's name is no control's UniqueID, so the page is asked for each radio's
+            // post data.
+            Page.RegisterRequiresPostBack(this);
+        }
+
+        string GroupName
+        {
+            get { return Parent.Parent.UniqueID + "$" + ID; }
+        }
+
+        // Without a value the radio posts its UniqueID, which tells it from the others of its group.
+        string PostValue
+        {
+            get { return string.IsNullOrEmpty(Value) ? UniqueID : Value; }
+        }
 
         // Properties
 

@@ -275,7 +275,7 @@ namespace CyriRo
             }
             if (!string.IsNullOrEmpty(this.Title))
             {
-                writer.Write(" title=\"" + this.Title + "\"");
+                writer.Write(" title=\"" + System.Web.HttpUtility.HtmlAttributeEncode(this.Title) + "\"");
             }
             if (!string.IsNullOrEmpty(Other))
             {
@@ -284,7 +284,7 @@ namespace CyriRo
             writer.Write("><a");
             if (!string.IsNullOrEmpty(this.Href))
             {
-                writer.Write(" href=\"" + this.Href + "\"");
+                writer.Write(" href=\"" + System.Web.HttpUtility.HtmlAttributeEncode(this.Href) + "\"");
             }
             if (!string.IsNullOrEmpty(AStyle))
             {
@@ -572,7 +572,7 @@ namespace CyriRo
             }
             if (!string.IsNullOrEmpty(this.Title))
             {
-                writer.Write(" title=\"" + this.Title + "\"");
+                writer.Write(" title=\"" + System.Web.HttpUtility.HtmlAttributeEncode(this.Title) + "\"");
             }
             if (!string.IsNullOrEmpty(Other))
             {

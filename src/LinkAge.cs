@@ -163,7 +163,7 @@ namespace CyriRo
             }
 
             string CS = "<div id=\"{0}_Div\" isfather=\"{1}\" suntext=\"{2}\" tbname=\"{3}\" default=\"{4}\"><input type=\"hidden\" id=\"{0}_Text\" name=\"{0}_Text\" value=\"{6}\" onchange=\"TextChange('{0}', '{8}')\" /><input type=\"hidden\" id=\"{0}\" name=\"{0}\" value=\"{7}\" /><select id=\"{0}_Select\" name=\"{0}_Select\" onchange=\"LinkAgeChange()\">{5}</select>{9}</div>";
-            writer.Write(CS, UniqueID, IsFather.ToString().ToLower(ZH.cinfo), Suntext, DataTable, Default, getOption(0), Text, Value, Fun, sb.ToString());
+            writer.Write(CS, UniqueID, IsFather.ToString().ToLower(ZH.cinfo), Suntext, DataTable, Default, getOption(0), HttpUtility.HtmlAttributeEncode(Text), HttpUtility.HtmlAttributeEncode(Value), Fun, sb.ToString());
 
         }
         #region IPostBackDataHandler 成员

@@ -110,8 +110,8 @@ namespace CyriRo
         {
             get
             {
-                // The entries are indexed by itemCnt % Alternum, so Alternate needs at least
-                // Alternum entries, e.g. Alternum 2 requires "a,b".
+                // The entries are indexed by itemCnt % Alternum; rows past the last entry keep
+                // Itemclass, e.g. Alternum 2 with "a" gives "a" to every other row.
                 return Alternat.Split(',');
             }
         }
@@ -229,11 +229,15 @@ namespace CyriRo
                     {
                         return 1;
                     }
-                    // The page comes from the "Page" query string; a missing or non-numeric value
-                    // gives 1. Zero or negative numbers pass through as they are.
+                    // The page comes from the "Page" query string; a missing, non-numeric or too
+                    // large value gives 1. Zero or negative numbers pass through as they are.
                     return int.Parse(HttpContext.Current.Request.QueryString["Page"], ZH.format);
                 }
                 catch (FormatException)
+                {
+                    return 1;
+                }
+                catch (OverflowException)
                 {
                     return 1;
                 }
@@ -479,7 +483,7 @@ namespace CyriRo
                     }
                     if (Alternum > 0)
                     {
-                        listItem = new ListItem(itemCnt, enumerator.Current != null ? enumerator.Current : ViewState["dataEnum" + itemCnt.ToString(ZH.format)], Alternats[itemCnt % Alternum]);
+                        listItem = new ListItem(itemCnt, enumerator.Current != null ? enumerator.Current : ViewState["dataEnum" + itemCnt.ToString(ZH.format)], Alternats.Length > itemCnt % Alternum ? Alternats[itemCnt % Alternum] : "");
                     }
                     else
                     {

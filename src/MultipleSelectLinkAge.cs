@@ -181,12 +181,12 @@ namespace CyriRo
         {
             StringBuilder sb = new StringBuilder(1500);
             CacheOption[] t = ZHXml.GetCacheArray("DB", DataTable, Value,CacheType.ValueOne);
-            string[] detal = ValueDetail.Split(',');
+            string[] detal = (ValueDetail ?? "").Split(',');
             for (int i = 0; i < t.Length; i++)
             {
                 sb.AppendFormat(ZH.format, 
                     "<span><input id=\"t_{0}_{1}\" type=\"checkbox\" value=\"{2}\" checked=\"true\"/><label for=\"t_{0}_{1}\">{3}</label></span>\r\n",
-                    UniqueID, t[i].Value, detal[i], t[i].Text);
+                    UniqueID, t[i].Value, HttpUtility.HtmlAttributeEncode(i < detal.Length ? detal[i] : ""), t[i].Text);
             }
             return sb.ToString();
         }
@@ -245,8 +245,8 @@ namespace CyriRo
                 string.IsNullOrEmpty(Value) ? " hid" : "",
                 string.IsNullOrEmpty(Value)?"":DefaultCheckBox(),
                 string.IsNullOrEmpty(Value) ? "" : DefaultCheckBox(),
-                Value,
-                ValueDetail,
+                HttpUtility.HtmlAttributeEncode(Value),
+                HttpUtility.HtmlAttributeEncode(ValueDetail),
                 string.IsNullOrEmpty(Value) ? "" : string.Format(ZH.format,htmlstyle,UniqueID),
                 NewLine ? "" : " fl"
                 );

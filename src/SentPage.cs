@@ -33,6 +33,10 @@ namespace CyriRo
                 {
                     return 1;
                 }
+                catch (OverflowException)
+                {
+                    return 1;
+                }
             }
         }
         private string _cssclass;
@@ -288,7 +292,7 @@ namespace CyriRo
                 }
                 if (IsreWrite)
                 {
-                    MatchCollection m = Regex.Matches(HttpContext.Current.Request.RawUrl, @"(.*)\/(.*)\.(aspx|html|shtm|sthml)", RegexOptions.IgnoreCase);
+                    MatchCollection m = Regex.Matches(HttpContext.Current.Request.RawUrl, @"(.*)\/(.*)\.(aspx|html|shtml|shtm)", RegexOptions.IgnoreCase);
                     string str = m[0].Groups[2].Value;
                     string end = "." + m[0].Groups[3].Value;
                     m = Regex.Matches(str, @"(.*)P(\d+)", RegexOptions.IgnoreCase);
@@ -304,7 +308,10 @@ namespace CyriRo
             }
             else
             {
-                return string.Format(ZH.format, Script, page.ToString(), q.ToString()); ;
+                foreach (string k in q)
+                    if (!string.Equals(k, "page", StringComparison.OrdinalIgnoreCase))
+                        s.Append("&" + HttpUtility.UrlEncode(k) + "=" + HttpUtility.UrlEncode(q[k]));
+                return string.Format(ZH.format, Script, page.ToString(), s.ToString()); ;
             }
         }
 

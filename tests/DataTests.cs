@@ -39,11 +39,12 @@ namespace CyriRo.Tests
         [Fact]
         public void TopMaxCapsTheLastPageAndPagerFormsFollowTheirSettings()
         {
-            string html = Site.Get("Pager.aspx", "Page=3").Text;
+            string html = Site.Get("Pager.aspx", "key=x&Page=3").Text;
             Assert.Contains("<div id=\"Capped\"><ul><li>5:年度报告</li></ul><ul><li>6:缓存的用法</li></ul><ul><li>7:门店搬迁</li></ul></div>", html);
-            Assert.Contains("[3/4|<a href=\"/Pager.aspx?Page=1\">首页</a> |<a href=\"/Pager.aspx?Page=1\">上二页</a>| <a href=\"/Pager.aspx?Page=2\" title=\"第2页\">2</a>  <span>3</span>  <a href=\"/Pager.aspx?Page=4\" title=\"第4页\">4</a> | 下二页| <a href=\"/Pager.aspx?Page=4\">末页</a>|8]", html);
+            Assert.Contains("[3/4|<a href=\"/Pager.aspx?key=x&amp;Page=1\">首页</a> |<a href=\"/Pager.aspx?key=x&amp;Page=1\">上二页</a>| <a href=\"/Pager.aspx?key=x&amp;Page=2\" title=\"第2页\">2</a>  <span>3</span>  <a href=\"/Pager.aspx?key=x&amp;Page=4\" title=\"第4页\">4</a> | 下二页| <a href=\"/Pager.aspx?key=x&amp;Page=4\">末页</a>|8]", html);
             Assert.Contains("[ <a href=\"PagerP1.aspx\" title=\"第1页\">1</a>  <a href=\"PagerP2.aspx\" title=\"第2页\">2</a>  <span>3</span> ]", html);
-            Assert.Contains("[ <a href=\"javascript:go(1,'Page=3')\" title=\"第1页\">1</a>  <a href=\"javascript:go(2,'Page=3')\" title=\"第2页\">2</a>  <span>3</span> ]", html);
+            Assert.Contains("[ <a href=\"javascript:go(1,'&key=x')\" title=\"第1页\">1</a>  <a href=\"javascript:go(2,'&key=x')\" title=\"第2页\">2</a>  <span>3</span> ]", html);
+            Assert.Contains("[ <a href=\"listP1.shtml\" title=\"第1页\">1</a>  <span>2</span>  <a href=\"listP3.shtml\"", Site.Get("Pager.aspx/listP2.shtml", "Page=2").Text);
         }
 
         [Fact]

@@ -39,15 +39,16 @@ namespace CyriRo.Tests
             Assert.Contains("<input type=\"checkbox\" id=\"Cats_all\" onclick=\"MSi_allClick('Cats')\" value=\"01\"/><label for=\"Cats_all\">广东</label>", html);
             Assert.Contains("<div id=\"Cats_mLayer2\" class=\"MSmLayer2\">\r\n            <span><input type=\"checkbox\" id=\"Cats_0101\" /><label for=\"Cats_0101\">广州</label></span>\r\n<span><input type=\"checkbox\" id=\"Cats_0102\" />", html);
 
-            html = new Form(Site.Get("Default.aspx")).Field("Area", "010101").Field("Area_Text", "广东 -> 广州 -> 天河区")
-                .Field("Cats", "0101,0201").Field("Cats_ValueDetal", "广州,杭州").Field("Choose", "提交地区").Post("Default.aspx").Text;
-            Assert.Contains("<span id=\"chosen\">Area: 010101 广东 -&gt; 广州 -&gt; 天河区; Cats: 0101,0201 广州,杭州</span>", html);
-            Assert.Contains("<input type=\"hidden\" id=\"Area_Text\" name=\"Area_Text\" value=\"广东 -> 广州 -> 天河区\" onchange=\"TextChange('Area', '')\" /><input type=\"hidden\" id=\"Area\" name=\"Area\" value=\"010101\" />", html);
+            html = new Form(Site.Get("Default.aspx")).Field("Area", "010101").Field("Area_Text", "广东 -> 广州 -> \"天河区\"")
+                .Field("Cats", "0101,0201").Field("Cats_ValueDetal", "广州,\"杭州\"").Field("Choose", "提交地区").Post("Default.aspx").Text;
+            Assert.Contains("<span id=\"chosen\">Area: 010101 广东 -&gt; 广州 -&gt; &quot;天河区&quot;; Cats: 0101,0201 广州,&quot;杭州&quot;</span>", html);
+            Assert.Contains("<input type=\"hidden\" id=\"Area_Text\" name=\"Area_Text\" value=\"广东 -> 广州 -> &quot;天河区&quot;\" onchange=\"TextChange('Area', '')\" /><input type=\"hidden\" id=\"Area\" name=\"Area\" value=\"010101\" />", html);
             Assert.Contains("<option value=\"01\" selected>广东</option>", html);
             Assert.Matches("<select id=\"Area_\\w{9}\" name=\"Area_\\w{9}\" onchange=\"LinkAgeChange\\(\\)\"><option value=\"\">全部广东</option><option value=\"0101\" selected>广州</option><option value=\"0102\">深圳</option></select>" +
                 "<select id=\"Area_\\w{10}\" name=\"Area_\\w{10}\" onchange=\"LinkAgeChange\\(\\)\"><option value=\"\">全部广州</option><option value=\"010101\" selected>天河区</option><option value=\"010102\">越秀区</option></select></div>", html);
             Assert.Contains("<div id=\"Cats_mLayer4\" class=\"MSmLayer4\"><span><input id=\"t_Cats_0101\" type=\"checkbox\" value=\"广州\" checked=\"true\"/><label for=\"t_Cats_0101\">广州</label></span>\r\n" +
-                "<span><input id=\"t_Cats_0201\" type=\"checkbox\" value=\"杭州\" checked=\"true\"/><label for=\"t_Cats_0201\">杭州</label></span>\r\n</div>", html);
+                "<span><input id=\"t_Cats_0201\" type=\"checkbox\" value=\"&quot;杭州&quot;\" checked=\"true\"/><label for=\"t_Cats_0201\">杭州</label></span>\r\n</div>", html);
+            Assert.Contains("<input type=\"hidden\" id=\"Cats_ValueDetal\" name=\"Cats_ValueDetal\" value=\"广州,&quot;杭州&quot;\" />", html);
             Assert.Contains("<div id=\"Cats_Show\" class=\"MSShow fl\"><span><input id=\"t_Cats_0101\"", html);
             Assert.Contains("</div><script language=\"javascript\" type=\"text/javascript\">MultipleSelectCheckSun('Cats');</script>", html);
         }
