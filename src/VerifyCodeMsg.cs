@@ -23,7 +23,7 @@ namespace CyriRo
         public void ProcessRequest(HttpContext context)
         {
             if (context == null) { return; }
-            context.Response.ContentType = "image/jpeg";
+            context.Response.ContentType = "image/gif";
 
             int L = (int)ZH.GetValue("L", true);
             int W = (int)ZH.GetValue("W", true);
@@ -62,14 +62,16 @@ namespace CyriRo
             Font font = new Font("Courier New", (float)S, B ? FontStyle.Bold : FontStyle.Regular);
             SolidBrush brush = new SolidBrush(tc);//定义画刷  
             RectangleF rectangle = new RectangleF((float)X, (float)Y, (float)W, (float)H);
-            g.DrawString(context.Session["VerifyCode"].ToString(), font, brush, rectangle);
             g.SmoothingMode = SmoothingMode.Default;
             g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
+            g.DrawString(context.Session["VerifyCode"].ToString(), font, brush, rectangle);
             image.Save(context.Response.OutputStream,ImageFormat.Gif);
             //释放资源
             font.Dispose();
             brush.Dispose();
             g.Dispose();
+            pen.Dispose();
+            image.Dispose();
         }
     }
 }

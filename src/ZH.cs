@@ -342,10 +342,10 @@ namespace CyriRo
 						}
 						sortint++;
 					}
-					node=doc.SelectSingleNode("/region/"+nodename+"/orderby");
-					if(node!=null)
-						sb.Append(" order by "+node.InnerXml);
 				}
+				node=doc.SelectSingleNode("/region/"+nodename+"/orderby");
+				if(node!=null)
+					sb.Append(" order by "+node.InnerXml);
 				string sql=HttpContext.Current.Server.HtmlDecode(sb.ToString());
 				MatchCollection matchs=Regex.Matches(sql+" ",regparname,RegexOptions.IgnoreCase);
 				for(int i=0;i<matchs.Count;i++)
@@ -518,7 +518,7 @@ namespace CyriRo
 				sb.Append(xn.InnerXml);
 				XPathNodeIterator xpni=doc.Select("/region/"+nodename+"/for");
 				int n=c.Length>xpni.Count?xpni.Count:c.Length;
-				while(xpni.MoveNext())
+				while(sortint<n&&xpni.MoveNext())
 				{
 					for(int i=0;i<c[sortint];i++)
 						sb.Append(xpni.Current.InnerXml.Replace("$",i.ToString(ZH.format)));
@@ -692,7 +692,7 @@ namespace CyriRo
 						{
 							strvalue[j]=xpni.Current.GetAttribute("a","");j++;
 						}
-						return new CacheOption[1]{new CacheOption(string.Join(" -> ",strvalue),value)};
+						return new CacheOption[1]{new CacheOption(string.Join(" -> ",strvalue,0,j),value)};
 					}
 					break;
 				}
@@ -860,7 +860,7 @@ namespace CyriRo
 				if (type == "setValue")
 				{
 					try{df = xn["default"].InnerText;}
-					catch(XmlException){context.Response.Write("");return;}
+					catch(NullReferenceException){context.Response.Write("");return;}
 					StringBuilder sb = new StringBuilder(1000);
 					for (int i = 0; i < value.Substring(df.Length).Length / 2; i++)
 					{

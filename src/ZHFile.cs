@@ -36,11 +36,10 @@ namespace CyriRo
             UpLoadResult upback = new UpLoadResult();
             if (string.IsNullOrEmpty(filename))
             {
-                // The name uses a 12-hour clock ("hh") plus four characters from ZH.Randow, so two
-                // uploads at the same second in the morning and the afternoon share a timestamp
-                // and only the random part keeps them apart.
+                // The name is the time on a 24-hour clock ("HH") plus four characters from
+                // ZH.Randow.
                 filename =
-                    System.DateTime.Now.ToString("yyyyMMddhhmmss", ZH.format) + ZH.Randow(4);
+                    System.DateTime.Now.ToString("yyyyMMddHHmmss", ZH.format) + ZH.Randow(4);
             }
             if (up == null)
             {
@@ -66,10 +65,11 @@ namespace CyriRo
             // The extension keeps its leading dot and is lower-cased, so entries in filetypes must
             // look like ".jpg" with no spaces, because the comparison below is an exact match.
             string ext = new string(Path.GetExtension(up.PostedFile.FileName).ToLower(ZH.cinfo).ToCharArray());
-            // With no type list the method returns here: FileSize is set but State is not Success
-            // and nothing is saved to disk.
+            // With no type list the method returns here: FileSize is set, State is Defeat and
+            // nothing is saved to disk.
             if (string.IsNullOrEmpty(filetypes))
             {
+                upback.State = UpLoadState.Defeat;
                 return upback;
             }
             else
@@ -137,7 +137,7 @@ namespace CyriRo
             if (string.IsNullOrEmpty(filename))
             {
                 filename =
-                    System.DateTime.Now.ToString("yyyyMMddhhmmss", ZH.format) + ZH.Randow(4);
+                    System.DateTime.Now.ToString("yyyyMMddHHmmss", ZH.format) + ZH.Randow(4);
             }
             if (up == null)
             {
@@ -163,6 +163,7 @@ namespace CyriRo
             string ext = new string(Path.GetExtension(up.FileName).ToLower(ZH.cinfo).ToCharArray());
             if (string.IsNullOrEmpty(filetypes))
             {
+                upback.State = UpLoadState.Defeat;
                 return upback;
             }
             else
@@ -228,7 +229,7 @@ namespace CyriRo
                 if (string.IsNullOrEmpty(filename))
                 {
                     filename =
-                        System.DateTime.Now.ToString("yyyyMMddhhmmss", ZH.format) + ZH.Randow(4);
+                        System.DateTime.Now.ToString("yyyyMMddHHmmss", ZH.format) + ZH.Randow(4);
                 }
                 // This check runs after ups.Count has already been read above, so a null
                 // collection never reaches it.
@@ -256,11 +257,11 @@ namespace CyriRo
                     {
                         upback[i].FileSize = ups[i].ContentLength;
                         string ext = new string(Path.GetExtension(ups[i].FileName).ToLower(ZH.cinfo).ToCharArray());
-                        // An empty type list stops the whole batch at the first file that passes
-                        // the size check, so later files are not processed.
+                        // With an empty type list no file passes, and none is saved.
                         if (string.IsNullOrEmpty(filetypes))
                         {
-                            return upback;
+                            upback[i].State = UpLoadState.Defeat;
+                            continue;
                         }
                         else
                         {
@@ -280,9 +281,9 @@ namespace CyriRo
                                 upback[i].Error = "上传文件类型只能是 "
                                     + filetypes
                                     + " 中的一种,您上传了 " + ext + " 文件,请重新上传";
-                                // A rejected type ends the loop and returns, so files after it
-                                // keep default results and are not saved.
-                                return upback;
+                                // A rejected type skips only this file; the files after it are
+                                // still checked and saved.
+                                continue;
                             }
                             else
                             {
@@ -319,15 +320,15 @@ namespace CyriRo
         public static UpLoadResult[] UpMultiFile(HttpPostedFile[] ups, string filetypes, long maxsize, string filename, string filesavepath, bool stream)
         {
             // This is the array form of the collection overload and follows the same rules: one
-            // shared base name, the index as a suffix, and an early return on an empty type list
-            // or a rejected type.
+            // shared base name, the index as a suffix, and a file of a type not in the list
+            // skipped.
             UpLoadResult[] upback = new UpLoadResult[ups.Length];
             for (int i = 0; i < ups.Length; i++)
             {
                 if (string.IsNullOrEmpty(filename))
                 {
                     filename =
-                        DateTime.Now.ToString("yyyyMMddhhmmss", ZH.format) + ZH.Randow(4);
+                        DateTime.Now.ToString("yyyyMMddHHmmss", ZH.format) + ZH.Randow(4);
                 }
                 if (ups == null)
                 {
@@ -355,7 +356,8 @@ namespace CyriRo
                         string ext = new string(Path.GetExtension(ups[i].FileName).ToLower(ZH.cinfo).ToCharArray());
                         if (string.IsNullOrEmpty(filetypes))
                         {
-                            return upback;
+                            upback[i].State = UpLoadState.Defeat;
+                            continue;
                         }
                         else
                         {
@@ -375,7 +377,7 @@ namespace CyriRo
                                 upback[i].Error = "上传文件类型只能是 "
                                     + filetypes
                                     + " 中的一种,您上传了 " + ext + " 文件,请重新上传";
-                                return upback;
+                                continue;
                             }
                             else
                             {
@@ -535,7 +537,7 @@ namespace CyriRo
                 }
                 image.Dispose();
             }
-            catch (System.NullReferenceException)
+            catch (System.Exception)
             {
                 size.Width = width;
                 size.Height = height;
@@ -557,7 +559,7 @@ namespace CyriRo
                 size.Height = image.Height;
                 image.Dispose();
             }
-            catch (System.NullReferenceException)
+            catch (System.Exception)
             {
             }
             return size;

@@ -46,9 +46,9 @@ namespace CyriRo.Tests
         {
             string up = Uploaded(new Form(Site.Get("Default.aspx")).File("ManyFiles", "a.png", Png(10, 10)).File("ManyFiles", "b.gif", Png(10, 10))
                 .File("ManyFiles", "c.txt", new byte[1]).File("ManyFiles", "d.png", Png(10, 10)).Field("UpMany", "多文件上传").Post("Default.aspx"));
-            Match m = Regex.Match(up, "^<li>Success  (\\w+)0\\.png</li><li><img[^>]*> 200x200</li><li>Success  \\k<1>1\\.gif</li><li><img[^>]*> 200x200</li><li>Defeat [^<]*\\.txt[^<]*</li>");
+            Match m = Regex.Match(up, "^<li>Success  (\\w+)0\\.png</li><li><img[^>]*> 200x200</li><li>Success  \\k<1>1\\.gif</li><li><img[^>]*> 200x200</li><li>Defeat [^<]*\\.txt[^<]*</li><li>Success  \\k<1>3\\.png</li>");
             Assert.True(m.Success, up);
-            Assert.False(File.Exists(Path.Combine(Site.Root, "upload", m.Groups[1].Value + "3.png")));
+            Assert.True(File.Exists(Path.Combine(Site.Root, "upload", m.Groups[1].Value + "3.png")));
         }
 
         [Fact]
