@@ -483,7 +483,8 @@ namespace CyriRo
                     }
                     if (Alternum > 0)
                     {
-                        listItem = new ListItem(itemCnt, enumerator.Current != null ? enumerator.Current : ViewState["dataEnum" + itemCnt.ToString(ZH.format)], Alternats.Length > itemCnt % Alternum ? Alternats[itemCnt % Alternum] : "");
+                        string[] alternats = Alternats;
+                        listItem = new ListItem(itemCnt, enumerator.Current != null ? enumerator.Current : ViewState["dataEnum" + itemCnt.ToString(ZH.format)], alternats.Length > itemCnt % Alternum ? alternats[itemCnt % Alternum] : "");
                     }
                     else
                     {
