@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Web.UI;
 using System.Collections.Specialized;
 

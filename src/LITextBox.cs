@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.Web.UI;
 using System.Web;
-using System.Web.UI.WebControls;
 
 
 namespace CyriRo

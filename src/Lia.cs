@@ -1,8 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Xml;
-using System.Web.UI.WebControls;
-
 namespace CyriRo
 {
     public class Lia : System.Web.UI.Control, System.Web.UI.INamingContainer

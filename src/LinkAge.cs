@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Specialized;
 using System.Text;
-using System.Web.UI.WebControls;
 using System.Web.UI;
 using System.Web;
 

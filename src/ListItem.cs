@@ -1,4 +1,3 @@
-using System.Web;
 using System.Web.UI;
 
 namespace CyriRo

@@ -3,8 +3,6 @@ using System.Web.UI;
 using System.Text;
 using System.Collections.Specialized;
 using System.Web;
-using System.Data;
-using System.Data.SqlClient;
 namespace CyriRo
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Web.UI;
-using System.Collections.Generic;
 using System.Configuration;
 using System.Collections.Specialized;
 using System.Web;

@@ -1,6 +1,3 @@
-using System.Web;
-using System.Drawing.Imaging;
-
 namespace CyriRo
 {
     /// <summary>

@@ -1,12 +1,3 @@
-using System;
-using System.Web.UI.WebControls;
-using System.Web;
-
-using System.Drawing;
-using System.Drawing.Imaging;
-using System.Drawing.Drawing2D;
-using System.Drawing.Text;
-
 namespace CyriRo
 {
     public class VerifyCode : System.Web.UI.Control

@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using System.Web.UI.HtmlControls;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using System.IO;
 
