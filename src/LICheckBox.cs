@@ -67,8 +67,8 @@ namespace CyriRo
             {
                 if (Field > -1)
                 {
-                    object[] o = (object[])((ListItem)Parent).DataItem;
-                    _value = o[Field].ToString();
+                    object[] row = (object[])((ListItem)Parent).DataItem;
+                    _value = row[Field].ToString();
                     return _value;
                 }
                 else
@@ -92,8 +92,8 @@ namespace CyriRo
 
         protected override void Render(HtmlTextWriter writer)
         {
-            List l = (List)Parent.Parent;
-            writer.Write(l.IsTable ? "<td" : "<li");
+            List list = (List)Parent.Parent;
+            writer.Write(list.IsTable ? "<td" : "<li");
             if (!string.IsNullOrEmpty(Width))
             {
                 writer.Write(" width=\"" + Width + "\"");
@@ -115,7 +115,7 @@ namespace CyriRo
             }
             writer.Write(">");
             base.Render(writer);
-            writer.Write(l.IsTable ? "</td>" : "</li>");
+            writer.Write(list.IsTable ? "</td>" : "</li>");
         }
 
         #region IPostBackDataHandler 成员

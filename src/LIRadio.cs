@@ -41,7 +41,7 @@ namespace CyriRo
                 return false;
 
             // Checked when the group's posted value is this radio's own.
-            _checkeds = postCollection[GroupName] == PostValue;
+            _checked = postCollection[GroupName] == PostValue;
             // Returning false means RaisePostDataChangedEvent is never called, so no change event
             // fires.
             return false;
@@ -84,7 +84,7 @@ namespace CyriRo
             set { _field = value; }
         }
 
-        bool _checkeds;
+        bool _checked;
         string _text;
         public string Text
         {
@@ -94,8 +94,8 @@ namespace CyriRo
 
         public bool Checked
         {
-            get { return _checkeds; }
-            set { _checkeds = value; }
+            get { return _checked; }
+            set { _checked = value; }
         }
 
         string _value;
@@ -109,8 +109,8 @@ namespace CyriRo
                 {
                     // The row's DataItem must be an object array holding at least Field + 1
                     // entries, and that entry must not be null.
-                    object[] fa = (object[])((ListItem)Parent).DataItem;
-                    _value = fa[Field].ToString();
+                    object[] row = (object[])((ListItem)Parent).DataItem;
+                    _value = row[Field].ToString();
                 }
                 return _value;
             }

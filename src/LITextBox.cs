@@ -58,8 +58,8 @@ namespace CyriRo
                     {
                         // Field is a zero-based index into the row's object[] data; Parent must be
                         // a ListItem whose DataItem is an object array, otherwise the casts throw.
-                        object[] da = (object[])((ListItem)Parent).DataItem;
-                        return da[Field].ToString();
+                        object[] row = (object[])((ListItem)Parent).DataItem;
+                        return row[Field].ToString();
                     }
                     else
                         return "";
@@ -84,9 +84,9 @@ namespace CyriRo
         {
             // The control must sit two levels below a List; its IsTable flag chooses between a
             // table cell and a list item.
-            List Row =(List) Parent.Parent;
+            List list = (List)Parent.Parent;
 
-            if (Row.IsTable)
+            if (list.IsTable)
             {
                 writer.Write("<td");
                 if (!string.IsNullOrEmpty(CssClass))
@@ -129,7 +129,7 @@ namespace CyriRo
             // Child controls render inside the cell or item, before it is closed.
             base.Render(writer);
             
-            if (Row.IsTable)
+            if (list.IsTable)
             {
                 writer.Write("</td>");
             }

@@ -205,7 +205,7 @@ namespace CyriRo
             {
                 if (string.IsNullOrEmpty(_title))
                 {
-                    return LI.getListr((object[])((ListItem)this.Parent).DataItem, this.TitleField, this.FieldNothing, this.XmlNode, this.XmlAttribute, this.StringFormat, "", Titleformat, this.WipeHtml, false, false);
+                    return LI.getFieldText((object[])((ListItem)this.Parent).DataItem, this.TitleField, this.FieldNothing, this.XmlNode, this.XmlAttribute, this.StringFormat, "", Titleformat, this.WipeHtml, false, false);
                 }
                 else
                 {
@@ -223,7 +223,7 @@ namespace CyriRo
             {
                 if (string.IsNullOrEmpty(_text))
                 {
-                    return LI.getListr((object[])((ListItem)this.Parent).DataItem, this.Field, this.FieldNothing, this.XmlNode, this.XmlAttribute, this.StringFormat, this.FieldLength, this.Fieldformat, this.WipeHtml, false, true);
+                    return LI.getFieldText((object[])((ListItem)this.Parent).DataItem, this.Field, this.FieldNothing, this.XmlNode, this.XmlAttribute, this.StringFormat, this.FieldLength, this.Fieldformat, this.WipeHtml, false, true);
                 }
                 else
                 {
@@ -240,7 +240,7 @@ namespace CyriRo
             {
                 if (string.IsNullOrEmpty(_href))
                 {
-                    return LI.getListr((object[])((ListItem)this.Parent).DataItem, this.Par, this.FieldNothing, this.LinkXmlNode, this.LinkXmlAttribute, "", "", LinkA, false, false, false);
+                    return LI.getFieldText((object[])((ListItem)this.Parent).DataItem, this.Par, this.FieldNothing, this.LinkXmlNode, this.LinkXmlAttribute, "", "", LinkA, false, false, false);
                 }
                 else
                 {
@@ -254,8 +254,8 @@ namespace CyriRo
         }
         protected override void Render(System.Web.UI.HtmlTextWriter writer)
         {
-            List P_List = (List)this.Parent.Parent;
-            writer.Write(P_List.IsTable ? "<td" : "<li");
+            List list = (List)this.Parent.Parent;
+            writer.Write(list.IsTable ? "<td" : "<li");
             if (!string.IsNullOrEmpty(CssClass))
             {
                 writer.Write(" class=\"" + this.CssClass + "\"");
@@ -299,7 +299,7 @@ namespace CyriRo
             base.Render(writer);
 
             writer.Write("</a>");
-            writer.Write(P_List.IsTable ? "</td>" : "</li>");
+            writer.Write(list.IsTable ? "</td>" : "</li>");
         }
     }
 
@@ -457,7 +457,7 @@ namespace CyriRo
             {
                 if (string.IsNullOrEmpty(_title))
                 {
-                    return getListr((object[])((ListItem)this.Parent).DataItem, this.TitleField, this.FieldNothing, this.XmlNode, this.XmlAttribute, this.StringFormat, "", Titleformat, false, false, false);
+                    return getFieldText((object[])((ListItem)this.Parent).DataItem, this.TitleField, this.FieldNothing, this.XmlNode, this.XmlAttribute, this.StringFormat, "", Titleformat, false, false, false);
                 }
                 else
                 {
@@ -475,7 +475,7 @@ namespace CyriRo
             {
                 if (string.IsNullOrEmpty(_text))
                 {
-                    return getListr((object[])((ListItem)this.Parent).DataItem, this.Field, this.FieldNothing, this.XmlNode, this.XmlAttribute, this.StringFormat, this.FieldLength, this.Fieldformat, this.WipeHtml, this.Isbr, true);
+                    return getFieldText((object[])((ListItem)this.Parent).DataItem, this.Field, this.FieldNothing, this.XmlNode, this.XmlAttribute, this.StringFormat, this.FieldLength, this.Fieldformat, this.WipeHtml, this.Isbr, true);
                 }
                 else
                 {
@@ -483,7 +483,7 @@ namespace CyriRo
                 }
             }
         }
-        internal static string getListr(object[] m, string sfield, string sfieldnothing, string sxmlnode, string sxmlattr, string sstringformat, string sfieldlength, string sfieldformat, bool swipehtml, bool sisbr, bool titleortext)
+        internal static string getFieldText(object[] row, string sfield, string sfieldnothing, string sxmlnode, string sxmlattr, string sstringformat, string sfieldlength, string sfieldformat, bool swipehtml, bool sisbr, bool istext)
         {
             string re = "";
             if (sfield != null)
@@ -496,7 +496,7 @@ namespace CyriRo
                 string[] sfieldlengths = sfieldlength.Split(',');
                 for (int I = 0; I < sfields.Length; I++)
                 {
-                    object str = m[int.Parse(sfields[I], ZH.format)];
+                    object str = row[int.Parse(sfields[I], ZH.format)];
                     if (str == null) { str = ""; }
                     if (string.IsNullOrEmpty(str.ToString()))
                     {
@@ -534,7 +534,7 @@ namespace CyriRo
                     sfields[I] = str.ToString();
                 }
                 re = string.Format(ZH.format, sfieldformat, sfields);
-                if (titleortext)
+                if (istext)
                 {
                     if (swipehtml)
                     {
@@ -551,8 +551,8 @@ namespace CyriRo
         }
         protected override void Render(System.Web.UI.HtmlTextWriter writer)
         {
-            List P_List = (List)this.Parent.Parent;
-            writer.Write(P_List.IsTable ? "<td" : "<li");
+            List list = (List)this.Parent.Parent;
+            writer.Write(list.IsTable ? "<td" : "<li");
             if (!string.IsNullOrEmpty(CssClass))
             {
                 writer.Write(" class=\"" + this.CssClass + "\"");
@@ -577,7 +577,7 @@ namespace CyriRo
             writer.Write(this.Text);
             //绑定
             base.Render(writer);
-            writer.Write(P_List.IsTable ? "</td>" : "</li>");
+            writer.Write(list.IsTable ? "</td>" : "</li>");
         }
     }
 }

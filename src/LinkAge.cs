@@ -82,18 +82,18 @@ namespace CyriRo
         {
             if (!string.IsNullOrEmpty(Value))
             {
-                string M = Value.Substring(Default.Length);
-                int ML = M.Length;
-                int MI = 0;
-                string[] re = new string[ML / 2];
-                while (ML > 0)
+                string nvalue = Value.Substring(Default.Length);
+                int n = nvalue.Length;
+                int j = 0;
+                string[] strvalue = new string[n / 2];
+                while (n > 0)
                 {
-                    re[MI] = Default + M.Substring(0, ML);
-                    ML -= 2;
-                    MI++;
+                    strvalue[j] = Default + nvalue.Substring(0, n);
+                    n -= 2;
+                    j++;
                 }
-                Array.Reverse(re);
-                return re;
+                Array.Reverse(strvalue);
+                return strvalue;
             }
             return null;
         }
@@ -112,37 +112,37 @@ namespace CyriRo
         /// <returns></returns>
         private string getOption(int rank)
         {
-            string[] FV = FValue();
+            string[] strvalue = FValue();
 
-            StringBuilder SB = new StringBuilder(1000);
+            StringBuilder sb = new StringBuilder(1000);
             //父选项
             if (rank == 0 && !string.IsNullOrEmpty(FatherText))
             {
-                SB.AppendFormat(ZH.format, "<option value=\"\">{0}</option>", FatherText);
+                sb.AppendFormat(ZH.format, "<option value=\"\">{0}</option>", FatherText);
             }
             //子选项
             if (rank > 0 && IsFather)
             {
-                CacheOption[] CO = ZHXml.GetCacheArray("DB", DataTable, FV[rank - 1], CacheType.OneName);
-                SB.AppendFormat(ZH.format, "<option value=\"\">{0}</option>", string.Format(ZH.format, Suntext, CO[0].Text));
+                CacheOption[] father = ZHXml.GetCacheArray("DB", DataTable, strvalue[rank - 1], CacheType.OneName);
+                sb.AppendFormat(ZH.format, "<option value=\"\">{0}</option>", string.Format(ZH.format, Suntext, father[0].Text));
             }
 
-            CacheOption[] cos = ZHXml.GetCacheArray("DB", DataTable, string.IsNullOrEmpty(Value) ? Default : FV[rank].Substring(0, FV[rank].Length - 2), CacheType.MultiBottom);
+            CacheOption[] cos = ZHXml.GetCacheArray("DB", DataTable, string.IsNullOrEmpty(Value) ? Default : strvalue[rank].Substring(0, strvalue[rank].Length - 2), CacheType.MultiBottom);
             for (int I = 0; I < cos.Length; I++)
             {
-                SB.AppendFormat(ZH.format, "<option value=\"{0}\"{2}>{1}</option>", cos[I].Value, cos[I].Text, string.IsNullOrEmpty(Value) ? "" : FV[rank] == cos[I].Value ? " selected" : "");
+                sb.AppendFormat(ZH.format, "<option value=\"{0}\"{2}>{1}</option>", cos[I].Value, cos[I].Text, string.IsNullOrEmpty(Value) ? "" : strvalue[rank] == cos[I].Value ? " selected" : "");
             }
-            return SB.ToString();
+            return sb.ToString();
         }
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
             Page.RegisterRequiresPostBack(this);
             ClientScriptManager cs = Page.ClientScript;
-            String CSSResource = "<script language=\"JavaScript\" src=\"/LinkAgeReturn.ashx\"></script>";
+            String script = "<script language=\"JavaScript\" src=\"/LinkAgeReturn.ashx\"></script>";
             if (!cs.IsClientScriptBlockRegistered("xmlHttp_LinkAgeJScript"))
             {
-                cs.RegisterClientScriptBlock(this.GetType(), "xmlHttp_LinkAgeJScript", CSSResource);
+                cs.RegisterClientScriptBlock(this.GetType(), "xmlHttp_LinkAgeJScript", script);
             }
         }
         protected override void Render(System.Web.UI.HtmlTextWriter writer)
@@ -161,8 +161,8 @@ namespace CyriRo
                 sb.AppendFormat(ZH.format, "<select id=\"{0}_{1}\" name=\"{0}_{1}\" onchange=\"LinkAgeChange()\">{2}</select>", UniqueID, ZH.Randow(8 + I), getOption(I));
             }
 
-            string CS = "<div id=\"{0}_Div\" isfather=\"{1}\" suntext=\"{2}\" tbname=\"{3}\" default=\"{4}\"><input type=\"hidden\" id=\"{0}_Text\" name=\"{0}_Text\" value=\"{6}\" onchange=\"TextChange('{0}', '{8}')\" /><input type=\"hidden\" id=\"{0}\" name=\"{0}\" value=\"{7}\" /><select id=\"{0}_Select\" name=\"{0}_Select\" onchange=\"LinkAgeChange()\">{5}</select>{9}</div>";
-            writer.Write(CS, UniqueID, IsFather.ToString().ToLower(ZH.cinfo), Suntext, DataTable, Default, getOption(0), HttpUtility.HtmlAttributeEncode(Text), HttpUtility.HtmlAttributeEncode(Value), Fun, sb.ToString());
+            string htmlstr = "<div id=\"{0}_Div\" isfather=\"{1}\" suntext=\"{2}\" tbname=\"{3}\" default=\"{4}\"><input type=\"hidden\" id=\"{0}_Text\" name=\"{0}_Text\" value=\"{6}\" onchange=\"TextChange('{0}', '{8}')\" /><input type=\"hidden\" id=\"{0}\" name=\"{0}\" value=\"{7}\" /><select id=\"{0}_Select\" name=\"{0}_Select\" onchange=\"LinkAgeChange()\">{5}</select>{9}</div>";
+            writer.Write(htmlstr, UniqueID, IsFather.ToString().ToLower(ZH.cinfo), Suntext, DataTable, Default, getOption(0), HttpUtility.HtmlAttributeEncode(Text), HttpUtility.HtmlAttributeEncode(Value), Fun, sb.ToString());
 
         }
         #region IPostBackDataHandler 成员

@@ -55,11 +55,11 @@ namespace CyriRo
         private string _nottext;
         private int _topmax;
         /// <summary>
-        /// _IsTable holds the value that was set and _isTable records that it was set; without a
+        /// _IsTable holds the value that was set and _isTableSet records that it was set; without a
         /// set value the getter reads the "istable" app setting.
         /// </summary>
         private Boolean _IsTable;
-        private bool _isTable;
+        private bool _isTableSet;
 
         /// <summary>
         /// 类样式
@@ -274,7 +274,7 @@ namespace CyriRo
         {
             get
             {
-                if (_isTable)
+                if (_isTableSet)
                 {
                     return _IsTable;
                 }
@@ -284,7 +284,7 @@ namespace CyriRo
             }
             set
             {
-                _isTable = true;
+                _isTableSet = true;
                 _IsTable = value;
             }
         }
@@ -306,11 +306,11 @@ namespace CyriRo
             // is enough for KeyField 0 or 1.
             XPathNodeIterator xpic = ZHXml.CatchXml(new string[0]).Select("/region/" + xmlnodename + "/*");
             object[] dss = new object[xpic.Count];
-            int forok = 0;
+            int i = 0;
             while (xpic.MoveNext())
             {
-                dss[forok] = new object[] { xpic.Current.LocalName, xpic.Current.InnerXml };
-                forok++;
+                dss[i] = new object[] { xpic.Current.LocalName, xpic.Current.InnerXml };
+                i++;
             }
             DataSource = dss;
         }

@@ -19,7 +19,7 @@ namespace CyriRo
         private bool _newline;
         private string _datatable;
         private string _value;
-        private string _valuedetal;
+        private string _valuedetail;
         /// <summary>
         /// 输出标题前的HTML字符串
         /// </summary>
@@ -127,11 +127,11 @@ namespace CyriRo
         {
             get
             {
-                return _valuedetal;
+                return _valuedetail;
             }
             set
             {
-                _valuedetal = value;
+                _valuedetail = value;
             }
         }
 
@@ -205,7 +205,7 @@ namespace CyriRo
         protected override void Render(HtmlTextWriter writer)
         {
             CacheOption box = getOneCheckBox();
-            string htmlstyle = "<script language=\"javascript\" type=\"text/javascript\">MultipleSelectCheckSun('{0}');</script>";
+            string htmlscript = "<script language=\"javascript\" type=\"text/javascript\">MultipleSelectCheckSun('{0}');</script>";
             string htmlstr = "<div id=\"{0}_Div\" tbname=\"{1}\"{2}>\r\n" +
                 "    <a name=\"{0}_Anchor\" href=\"javascript:;\" onclick=\"MultipleSelectShow('{0}')\" class=\"MultipleSelectA{16}\">选择/修改</a>\r\n" +
                 "    <input type=\"hidden\" id=\"{0}\" name=\"{0}\" value=\"{13}\" />\r\n" +
@@ -245,7 +245,7 @@ namespace CyriRo
                 string.IsNullOrEmpty(Value) ? "" : DefaultCheckBox(),
                 HttpUtility.HtmlAttributeEncode(Value),
                 HttpUtility.HtmlAttributeEncode(ValueDetail),
-                string.IsNullOrEmpty(Value) ? "" : string.Format(ZH.format,htmlstyle,UniqueID),
+                string.IsNullOrEmpty(Value) ? "" : string.Format(ZH.format,htmlscript,UniqueID),
                 NewLine ? "" : " fl"
                 );
         }

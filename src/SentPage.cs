@@ -41,7 +41,7 @@ namespace CyriRo
         private string _cssclass;
         private int _topmax; 
         private int _PageSize;
-        private bool _pageSize;
+        private bool _pageSizeSet;
         /// <summary>
         /// 每页信息数
         /// </summary>
@@ -49,14 +49,14 @@ namespace CyriRo
         {
             get
             {
-                if (_pageSize)
+                if (_pageSizeSet)
                     return _PageSize;
                 else
                     return int.Parse(ConfigurationManager.AppSettings["pagesize"].ToString(ZH.format));
             }
             set
             {
-                _pageSize = true;
+                _pageSizeSet = true;
                 _PageSize = value;
             }
         }
@@ -140,7 +140,7 @@ namespace CyriRo
 
 
         private int _SentCount;
-        private bool _sentCount;
+        private bool _sentCountSet;
         /// <summary>
         /// 下属页数最大个数
         /// </summary>
@@ -148,20 +148,20 @@ namespace CyriRo
         {
             get
             {
-                if (_sentCount)
+                if (_sentCountSet)
                     return _SentCount;
                 else
                     return int.Parse(ConfigurationManager.AppSettings["sentcount"].ToString(ZH.format));
             }
             set
             {
-                _sentCount = true;
+                _sentCountSet = true;
                 _SentCount = value;
             }
         }
 
         private bool _IsReWrite;
-        private bool _isRewrite;
+        private bool _isRewriteSet;
         /// <summary>
         /// 是否采用REWRITE方式 
         /// </summary>
@@ -169,21 +169,21 @@ namespace CyriRo
         {
             get
             {
-                if (_isRewrite)
+                if (_isRewriteSet)
                     return _IsReWrite;
                 else
                     return bool.Parse(ConfigurationManager.AppSettings["isrewrite"].ToString(ZH.format));
             }
             set
             {
-                _isRewrite = true;
+                _isRewriteSet = true;
                 _IsReWrite = value;
             }
         }
 
 
         private string _PageFormat;
-        private bool _pageFormat;
+        private bool _pageFormatSet;
         /// <summary>
         /// 分页输出格式字符串
         /// </summary>
@@ -191,21 +191,21 @@ namespace CyriRo
         {
             get
             {
-                if (_pageFormat)
+                if (_pageFormatSet)
                     return _PageFormat;
                 else
                     return ConfigurationManager.AppSettings["pageformat"].ToString(ZH.format).ToString();
             }
             set
             {
-                _pageFormat = true;
+                _pageFormatSet = true;
                 _PageFormat = value;
             }
         }
 
 
         private int _Step;
-        private bool _step;
+        private bool _stepSet;
         /// <summary>
         /// 步进
         /// </summary>
@@ -213,14 +213,14 @@ namespace CyriRo
         {
             get
             {
-                if (_step)
+                if (_stepSet)
                     return _Step;
                 else
                     return int.Parse(ConfigurationManager.AppSettings["step"].ToString(ZH.format));
             }
             set
             {
-                _step = true;
+                _stepSet = true;
                 _Step = value;
             }
         }
@@ -292,11 +292,11 @@ namespace CyriRo
                 if (IsreWrite)
                 {
                     MatchCollection m = Regex.Matches(HttpContext.Current.Request.RawUrl, @"(.*)\/(.*)\.(aspx|html|shtml|shtm)", RegexOptions.IgnoreCase);
-                    string str = m[0].Groups[2].Value;
+                    string name = m[0].Groups[2].Value;
                     string end = "." + m[0].Groups[3].Value;
-                    m = Regex.Matches(str, @"(.*)P(\d+)", RegexOptions.IgnoreCase);
+                    m = Regex.Matches(name, @"(.*)P(\d+)", RegexOptions.IgnoreCase);
                     if (m.Count <= 0)
-                        return HttpUtility.HtmlAttributeEncode(str + "P" + page.ToString(ZH.format) + end);
+                        return HttpUtility.HtmlAttributeEncode(name + "P" + page.ToString(ZH.format) + end);
                     else
                         return HttpUtility.HtmlAttributeEncode(m[0].Groups[1].Value + "P" + page.ToString(ZH.format) + end);
                 }
@@ -331,10 +331,10 @@ namespace CyriRo
             }
             return Regex.Replace(sb.ToString(), @"零{1,}", "零", RegexOptions.IgnoreCase).Replace("一十", "十");
         }
-        private string ConvertToChinaRank(int pervint, int rank)
+        private string ConvertToChinaRank(int digit, int rank)
         {
             string ResultStr = "";
-            if (pervint == 0)
+            if (digit == 0)
                 return "零";
             switch (rank)
             {
@@ -352,10 +352,10 @@ namespace CyriRo
             }
             return ResultStr;
         }
-        private string ConvertToChinaString(int t)
+        private string ConvertToChinaString(int digit)
         {
             string ResultStr;
-            switch (t)
+            switch (digit)
             {
                 case 0: ResultStr = ""; break;
                 case 1: ResultStr = "一"; break;
@@ -395,15 +395,15 @@ namespace CyriRo
                 return "首页 ";
             }
         }
-        private string back(int t)
+        private string back(int step)
         {
-            if (CurrentPage > t)
+            if (CurrentPage > step)
             {
-                return "<a href=\"" + GetUrl(CurrentPage - t) + "\">上" + ConvertToChina(t) + "页</a>";
+                return "<a href=\"" + GetUrl(CurrentPage - step) + "\">上" + ConvertToChina(step) + "页</a>";
             }
             else
             {
-                return "上" + ConvertToChina(t) + "页";
+                return "上" + ConvertToChina(step) + "页";
             }
         }
         private string inner()
@@ -447,15 +447,15 @@ namespace CyriRo
             }
             return sb.ToString();
         }
-        private string next(int t)
+        private string next(int step)
         {
-            if (CurrentPage + t <= Count())
+            if (CurrentPage + step <= Count())
             {
-                return " <a href=\"" + GetUrl(CurrentPage + t) + "\">下" + ConvertToChina(t) + "页</a>";
+                return " <a href=\"" + GetUrl(CurrentPage + step) + "\">下" + ConvertToChina(step) + "页</a>";
             }
             else
             {
-                return " 下" + ConvertToChina(t) + "页";
+                return " 下" + ConvertToChina(step) + "页";
             }
         }
         private string end()

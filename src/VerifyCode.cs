@@ -41,11 +41,11 @@ namespace CyriRo
         //*******************************************************************
         //Name：Color          /// <summary>        /// 文字颜色        /// </summary>        /// <param name="Color"></param>        /// <remarks>2006-11-30</remarks>
         //*******************************************************************
-        string _cl;
+        string _color;
         public string Color
         {
-            set { _cl = value; }
-            get { return _cl; }
+            set { _color = value; }
+            get { return _color; }
         }
         //*******************************************************************
         //Name：Size          /// <summary>        /// 字体大小        /// </summary>        /// <param name="Size"></param>        /// <remarks>2006-11-30</remarks>
@@ -103,8 +103,8 @@ namespace CyriRo
         }
         protected override void Render(System.Web.UI.HtmlTextWriter writer)
         {
-            string json = "<img src=\"/VerifyCode.ashx?L={0}&W={1}&H={2}&BG={3}&S={4}&B={5}&X={7}&Y={6}&C={8}\" id=\"{11}\" width=\"{1}\" height=\"{2}\" border=\"{9}\" align=\"absmiddle\" onclick=\"this.src='/VerifyCode.ashx?L={0}&W={1}&H={2}&BG={3}&S={4}&B={5}&X={7}&Y={6}&C={8}&' + Math.random()\" alt=\"{10}\" style=\"cursor:pointer;\" />";
-            writer.Write(string.Format(ZH.format, json, Length, Width, Height, System.Web.HttpContext.Current.Server.UrlEncode(Background), Size, Bold, Top, Left, System.Web.HttpContext.Current.Server.UrlEncode(Color), Border, Alt, this.UniqueID));
+            string html = "<img src=\"/VerifyCode.ashx?L={0}&W={1}&H={2}&BG={3}&S={4}&B={5}&X={7}&Y={6}&C={8}\" id=\"{11}\" width=\"{1}\" height=\"{2}\" border=\"{9}\" align=\"absmiddle\" onclick=\"this.src='/VerifyCode.ashx?L={0}&W={1}&H={2}&BG={3}&S={4}&B={5}&X={7}&Y={6}&C={8}&' + Math.random()\" alt=\"{10}\" style=\"cursor:pointer;\" />";
+            writer.Write(string.Format(ZH.format, html, Length, Width, Height, System.Web.HttpContext.Current.Server.UrlEncode(Background), Size, Bold, Top, Left, System.Web.HttpContext.Current.Server.UrlEncode(Color), Border, Alt, this.UniqueID));
             base.Render(writer);
         }
     }

@@ -47,8 +47,8 @@ namespace CyriRo
             if (Y == -1) { Y = 2; }
 
             Color[] LineColor = { Color.OrangeRed, Color.SeaGreen, Color.Black, Color.DeepPink, Color.Black };
-            string str = ZH.Randow(L);
-            context.Session["VerifyCode"] = (string)str;
+            string code = ZH.Randow(L);
+            context.Session["VerifyCode"] = (string)code;
             Bitmap image = new Bitmap(W, H);
             Graphics g = Graphics.FromImage(image);
             g.Clear(bg);

@@ -754,10 +754,10 @@ namespace CyriRo
 			if (!string.IsNullOrEmpty(poststring))
 			{
 				if (poststring.IndexOf('|') < 0) return;
-				string[] str1 = poststring.Split('|');
-				if (str1.Length != 2) return;
-				string value = str1[0];
-				string tbname = str1[1];
+				string[] parts = poststring.Split('|');
+				if (parts.Length != 2) return;
+				string value = parts[0];
+				string tbname = parts[1];
 				CacheOption[] co = ZHXml.GetCacheArray("DB", tbname, value, CacheType.MultiBottom);
 				string[] cos = new string[co.Length];
 				for (int i = 0; i < cos.Length; i++) cos[i] = string.Format(ZH.format, "new Array(\"{1}\",\"{0}\")", co[i].Value, co[i].Text);
