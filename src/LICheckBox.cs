@@ -123,7 +123,7 @@ namespace CyriRo
         public bool LoadPostData(string postDataKey, NameValueCollection postCollection)
         {
             if (postCollection == null) return true;
-            _checked = postCollection[UniqueID] == "false" ? false : true;
+            _checked = postCollection[UniqueID] != "false";
             _value = postCollection[UniqueID];
             return false;
         }

@@ -20,7 +20,6 @@ namespace CyriRo
         string _function = "";
         string _text;
         string _value;
-        ZH zh = new ZH();
 
         public string DataTable
         {

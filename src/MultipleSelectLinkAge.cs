@@ -11,7 +11,6 @@ namespace CyriRo
     [ValidationProperty("Value")]
     public class MultipleSelectLinkAge : Control, IPostBackDataHandler
     {
-        ZH zh = new ZH();
         private string _str1;
         private string _str2;
         private string _str3;

@@ -194,7 +194,7 @@ namespace CyriRo
                 if (_pageFormatSet)
                     return _PageFormat;
                 else
-                    return ConfigurationManager.AppSettings["pageformat"].ToString(ZH.format).ToString();
+                    return ConfigurationManager.AppSettings["pageformat"].ToString(ZH.format);
             }
             set
             {
@@ -255,10 +255,10 @@ namespace CyriRo
         /// <returns></returns>
         private int Count()
         {
-            if (  (int)Math.Ceiling((double)PageCount/ (double)PageSize)<=0)
+            if (  (int)Math.Ceiling((double)PageCount / PageSize)<=0)
                 return 1;
             else
-                return (int)Math.Ceiling((double)PageCount/ (double)PageSize);
+                return (int)Math.Ceiling((double)PageCount / PageSize);
         }
 
         private string GetUrl(int page)
@@ -310,7 +310,7 @@ namespace CyriRo
                 foreach (string k in q)
                     if (!string.Equals(k, "page", StringComparison.OrdinalIgnoreCase))
                         s.Append("&" + HttpUtility.UrlEncode(k) + "=" + HttpUtility.UrlEncode(q[k]));
-                return string.Format(ZH.format, Script, page.ToString(), s.ToString()); ;
+                return string.Format(ZH.format, Script, page.ToString(), s.ToString());
             }
         }
 

@@ -48,7 +48,7 @@ namespace CyriRo
 
             Color[] LineColor = { Color.OrangeRed, Color.SeaGreen, Color.Black, Color.DeepPink, Color.Black };
             string code = ZH.Randow(L);
-            context.Session["VerifyCode"] = (string)code;
+            context.Session["VerifyCode"] = code;
             Bitmap image = new Bitmap(W, H);
             Graphics g = Graphics.FromImage(image);
             g.Clear(bg);
@@ -56,12 +56,12 @@ namespace CyriRo
             Pen pen = new Pen(Color.FromArgb(rand.Next(50, 150), LineColor[rand.Next(4)]), 1);
             for (int i = 0; i < 3; i++)
             {
-                g.DrawLines(pen, new PointF[2] { new PointF((float)rand.Next(0, W), (float)rand.Next(0, H)), new PointF((float)rand.Next(0, W), (float)rand.Next(0, H)) });
+                g.DrawLines(pen, new PointF[2] { new PointF(rand.Next(0, W), rand.Next(0, H)), new PointF(rand.Next(0, W), rand.Next(0, H)) });
             }
 
-            Font font = new Font("Courier New", (float)S, B ? FontStyle.Bold : FontStyle.Regular);
+            Font font = new Font("Courier New", S, B ? FontStyle.Bold : FontStyle.Regular);
             SolidBrush brush = new SolidBrush(tc);//定义画刷  
-            RectangleF rectangle = new RectangleF((float)X, (float)Y, (float)W, (float)H);
+            RectangleF rectangle = new RectangleF(X, Y, W, H);
             g.SmoothingMode = SmoothingMode.Default;
             g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
             g.DrawString(context.Session["VerifyCode"].ToString(), font, brush, rectangle);

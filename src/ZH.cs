@@ -553,19 +553,13 @@ namespace CyriRo
 			string cachename=string.Format(ZH.format,"{0}_{1}",dbname,tbname);
 			if(HttpContext.Current.Cache[cachename]!=null)
 				return (XPathNavigator)(HttpContext.Current.Cache[cachename]);
-			ZH zh=new ZH();
-			try
+			using(ZH zh=new ZH())
 			{
 				XPathNavigator doc=zh.GetXmlString(par);
 				SqlCacheDependency d=new SqlCacheDependency(dbname,tbname);
 				HttpContext.Current.Cache.Insert(cachename,doc,d);
 				d.Dispose();
 				return doc;
-			}
-			finally
-			{
-				if(zh!=null)
-					zh.Dispose();
 			}
 		}
 		public static CacheOption[] GetCacheArray(string dbname,string tbname,string value,CacheType ct)
@@ -871,8 +865,7 @@ namespace CyriRo
 					return; 
 				}
 			}
-			Stream fs;
-			fs = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("CyriRo.Js.LinkAgeJScript.js");
+			Stream fs = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("CyriRo.Js.LinkAgeJScript.js");
 			StreamReader sr = new System.IO.StreamReader(fs, System.Text.Encoding.Default);
 			context.Response.Write(sr.ReadToEnd());
 			sr.Close();

@@ -63,7 +63,7 @@ namespace CyriRo
             upback.FileSize = up.PostedFile.ContentLength;
             // The extension keeps its leading dot and is lower-cased, so entries in filetypes must
             // look like ".jpg" with no spaces, because the comparison below is an exact match.
-            string ext = new string(Path.GetExtension(up.PostedFile.FileName).ToLower(ZH.cinfo).ToCharArray());
+            string ext = Path.GetExtension(up.PostedFile.FileName).ToLower(ZH.cinfo);
             // With no type list the method returns here: FileSize is set, State is Defeat and
             // nothing is saved to disk.
             if (string.IsNullOrEmpty(filetypes))
@@ -159,7 +159,7 @@ namespace CyriRo
                 return upback;
             }
             upback.FileSize = up.ContentLength;
-            string ext = new string(Path.GetExtension(up.FileName).ToLower(ZH.cinfo).ToCharArray());
+            string ext = Path.GetExtension(up.FileName).ToLower(ZH.cinfo);
             if (string.IsNullOrEmpty(filetypes))
             {
                 upback.State = UpLoadState.Defeat;
@@ -255,7 +255,7 @@ namespace CyriRo
                     else
                     {
                         upback[i].FileSize = ups[i].ContentLength;
-                        string ext = new string(Path.GetExtension(ups[i].FileName).ToLower(ZH.cinfo).ToCharArray());
+                        string ext = Path.GetExtension(ups[i].FileName).ToLower(ZH.cinfo);
                         // With an empty type list no file passes, and none is saved.
                         if (string.IsNullOrEmpty(filetypes))
                         {
@@ -352,7 +352,7 @@ namespace CyriRo
                     else
                     {
                         upback[i].FileSize = ups[i].ContentLength;
-                        string ext = new string(Path.GetExtension(ups[i].FileName).ToLower(ZH.cinfo).ToCharArray());
+                        string ext = Path.GetExtension(ups[i].FileName).ToLower(ZH.cinfo);
                         if (string.IsNullOrEmpty(filetypes))
                         {
                             upback[i].State = UpLoadState.Defeat;
@@ -415,7 +415,7 @@ namespace CyriRo
             int maxheight, string color, string bmpath)
         {
             string filename = Path.GetFileNameWithoutExtension(sourcepath);
-            string ext = new string(Path.GetExtension(sourcepath).ToLower(ZH.cinfo).ToCharArray());
+            string ext = Path.GetExtension(sourcepath).ToLower(ZH.cinfo);
             if (string.IsNullOrEmpty(ext))
             {
                 return;
@@ -572,8 +572,7 @@ namespace CyriRo
             // The stream is not disposed because an Image loaded from a stream needs that stream
             // to stay open for the life of the image.
             MemoryStream ms = new MemoryStream(m);
-            Image img = System.Drawing.Bitmap.FromStream(ms);
-            return img;
+            return System.Drawing.Bitmap.FromStream(ms);
         }
 
         #region 删除
